@@ -359,10 +359,9 @@ public class PlayManager : MonoBehaviour {
 			switch (cpuPlayer)
 			{
 				case 0:
-					numeroCasuale = Random.Range (0, 4);
+					numeroCasuale = Random.Range (1, 5);
 					// Random.Range with int bounds excludes the upper bound, so numeroCasuale is
-					// 0–3 and is compared with the raw ANSWER value; on a 1–4 answer scale, 4 can
-					// never match.
+					// 1–4, the scale of ANSWER: a one-in-four guess.
 					if(numeroCasuale == int.Parse(queryResult.GetField("ANSWER").str))
 						cpuCorrectAnswers++;
 					break;

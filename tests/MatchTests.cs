@@ -149,4 +149,19 @@ public class MatchTests {
 		Assert.Equal(10, sent[1].data["userAnswers"]);
 	}
 
+	[Fact]
+	public void HayatoCanGuessAnswerFour() {
+		Scene();
+		string question = "{\"Q_IT\":\"?\",\"A1_IT\":\"1\",\"A2_IT\":\"2\",\"A3_IT\":\"3\",\"A4_IT\":\"4\",\"ANSWER\":\"4\"}";
+		// With this seed the CPU is Hayato and one of his guesses is a 4.
+		UnityEngine.Random.InitState(1);
+		pm.StartGame(new JSONObject("{\"matchdata\":{\"matchid\":\"h\",\"userid01\":\"giocatore\"},\"questions\":["
+			+ string.Join(",", Enumerable.Repeat(question, 10)) + "]}"), 1);
+		Frames(1);
+		for (int q = 0; q < 10; q++) {
+			pm.ButtonPressed(1);
+			Frames(1.3f);
+		}
+		Assert.Equal(new[] { "Hayato", "6" }, pm.quadroRisultati.Skip(3).Take(2).Select(t => t.text));
+	}
 }
