@@ -111,13 +111,12 @@ public static class Example {
 			Thread.Sleep(20);
 			Host.Step((float)clock.Elapsed.TotalSeconds);
 			clock.Restart();
-			if (typed.TryDequeue(out string key) && mc.pannelloGioco.activeSelf && !pm.avvisoInizio.activeSelf
-				&& key.Length == 1 && key[0] >= '1' && key[0] <= '4') {
+			bool question = mc.pannelloGioco.activeSelf && !pm.avvisoInizio.activeSelf;
+			if (typed.TryDequeue(out string key) && question && key.Length == 1 && key[0] >= '1' && key[0] <= '4') {
 				pm.ButtonPressed(key[0] - '0');
 			}
 			string screen = Schermo(pm, mc);
 			if (screen != null && screen != shown) {
-				bool question = mc.pannelloGioco.activeSelf && !pm.avvisoInizio.activeSelf;
 				Console.WriteLine("\n" + screen + (question ? "\n  " + Mathf.FloorToInt(pm.timeLeft.fillAmount * 120) + " s" : ""));
 				shown = screen;
 			}

@@ -47,11 +47,16 @@ public class MatchTests {
 		pm = game.GetComponent<PlayManager>();
 	}
 
-	private void Play() {
+	// Up to the challenge notice.
+	private void Begin() {
 		Scene();
 		mc.StartSingleMatch(1);
 		Until(() => pm.avvisoInizio.activeSelf);
 		cpu = pm.messaggioInizio.text.Split(' ')[0];
+	}
+
+	private void Play() {
+		Begin();
 		Frames(1);
 	}
 
@@ -68,12 +73,9 @@ public class MatchTests {
 
 	[Fact]
 	public void StartShowsNoticeThenCharacterAndFirstQuestion() {
-		Scene();
-		mc.StartSingleMatch(1);
-		Until(() => pm.avvisoInizio.activeSelf);
+		Begin();
 		Assert.Matches("^(Hayato|Momoko) ha accettato la tua sfida!$", pm.messaggioInizio.text);
 		Assert.True(mc.pannelloGioco.activeSelf);
-		cpu = pm.messaggioInizio.text.Split(' ')[0];
 		Frames(1);
 		Assert.False(pm.avvisoInizio.activeSelf);
 		Assert.True(pm.areaPersonaggio.activeSelf);
