@@ -236,7 +236,7 @@ public class PlayManager : MonoBehaviour {
 
 			Analytics.CustomEvent(SINGLE_MATCH_ENDED, new Dictionary<string, object>
 			{
-				{ "userTimeLeft", timeLeft.fillAmount},
+				{ "userTimeLeft", playerTimeLeft},
 				{ "userHasWon", userHasWon},
 				{ "userAnswers", correctAnswers},
 				{ "userScore", playerScore},
@@ -355,7 +355,7 @@ public class PlayManager : MonoBehaviour {
 		}
 		
 		// Rispondo per la cpu
-		if(currentQuestion > cpuCorrectAnswers) {
+		if(currentQuestion >= cpuCorrectAnswers) {
 			switch (cpuPlayer)
 			{
 				case 0:

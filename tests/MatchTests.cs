@@ -135,7 +135,7 @@ public class MatchTests {
 		Assert.Equal(new[] { "10", Mathf.FloorToInt(timeLeft).ToString(), score.ToString(), cpu },
 			pm.quadroRisultati.Take(4).Select(t => t.text));
 		Assert.Equal(cpuTime.ToString(), pm.quadroRisultati[5].text);
-		Assert.Equal((cpuAnswers * 1000 + cpuTime * 100).ToString(), pm.quadroRisultati[6].text);
+		Assert.Equal((cpuAnswers * 1000 + cpuTime * 100 + (cpuAnswers == 10 ? 5000 : 0)).ToString(), pm.quadroRisultati[6].text);
 		Assert.Equal(cpu + "_2", pm.voices.clip.name);
 		Assert.Equal(new[] { 1, 1, score }, new[] { mc.matchesPlayed, mc.matchesWon, mc.bestScore });
 		Assert.Equal("giocatore", mc.userData.GetField("userid").str);
@@ -151,12 +151,15 @@ public class MatchTests {
 		Assert.Equal(10, sent[1].data["userAnswers"]);
 	}
 
-	[Fact]
-	public void HayatoCanGuessAnswerFour() {
+	// With seed 1 the CPU is Hayato and one of his guesses is a 4; with seed 84 Momoko guesses right each
+	// question past her first six and takes the bonus.
+	[Theory]
+	[InlineData(1, "Hayato 6 50 11000")]
+	[InlineData(84, "Momoko 10 70 22000")]
+	public void CpuGuessesEachQuestionPastItsSureOnes(int seed, string board) {
 		Scene();
 		string question = "{\"Q_IT\":\"?\",\"A1_IT\":\"1\",\"A2_IT\":\"2\",\"A3_IT\":\"3\",\"A4_IT\":\"4\",\"ANSWER\":\"4\"}";
-		// With this seed the CPU is Hayato and one of his guesses is a 4.
-		UnityEngine.Random.InitState(1);
+		UnityEngine.Random.InitState(seed);
 		pm.StartGame(new JSONObject("{\"matchdata\":{\"matchid\":\"h\",\"userid01\":\"giocatore\"},\"questions\":["
 			+ string.Join(",", Enumerable.Repeat(question, 10)) + "]}"), 1);
 		Frames(1);
@@ -164,6 +167,6 @@ public class MatchTests {
 			pm.ButtonPressed(1);
 			Frames(1.3f);
 		}
-		Assert.Equal(new[] { "Hayato", "6" }, pm.quadroRisultati.Skip(3).Take(2).Select(t => t.text));
+		Assert.Equal(board, string.Join(" ", pm.quadroRisultati.Skip(3).Select(t => t.text)));
 	}
 }
