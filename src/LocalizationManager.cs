@@ -14,10 +14,10 @@ public class LocalizationManager : MonoBehaviour {
 		TextAsset engFile = Resources.Load<TextAsset>("Text/"+baseFileName+"_en");
 
 		if(itaFile != null){
-			itaStrings = itaFile.text.Split(("\n")[0]);
+			itaStrings = itaFile.text.Split('\n');
 		}
 		if(engFile != null){
-			engStrings = engFile.text.Split(("\n")[0]);
+			engStrings = engFile.text.Split('\n');
 		}
 	}
 	
@@ -29,18 +29,18 @@ public class LocalizationManager : MonoBehaviour {
     public string getValueForKeyAndLocale(string key, string locale, string defaultValue) {
         string value = string.Empty;
 
-        string[] strArray;
+        string[] localeStrings;
         
         if(locale == "it") {
-            strArray = itaStrings;
+            localeStrings = itaStrings;
         } else {
-            strArray = engStrings;
+            localeStrings = engStrings;
         }
 
-        if (strArray != null) {
+        if (localeStrings != null) {
             // There is no break, so when a key appears twice the last matching line wins.
-            for (int i = 0; i < strArray.Length; i++) {
-                string[] line = strArray[i].Split(("=")[0]);
+            for (int i = 0; i < localeStrings.Length; i++) {
+                string[] line = localeStrings[i].Split('=');
                 if (line[0] == key) {
                     value = line[1];
                 }
