@@ -195,11 +195,11 @@ public class PlayManager : MonoBehaviour {
 			string url = "/saveResults/" + md.GetField("matchid").str + "/" + md.GetField("userid01").str +
 			"/" + correctAnswers + "/" + (Mathf.FloorToInt(MATCH_LENGTH - playerTimeLeft)) + "/" + playerScore;
 			// Gioco come player 1 oppure come unico player
-			nm.GetRequest(url, new NWManager.GetCallback(cbUpdateStatus));
+			nm.GetRequest(url, cbUpdateStatus);
 			// Gioco come eventuale player 2
 			url = "/saveResults/" + md.GetField("matchid").str + "/-/" + cpuCorrectAnswers + "/" +
 			(MATCH_LENGTH - cpuTimeLeft) + "/" + cpuScore;
-			nm.GetRequest(url, new NWManager.GetCallback(cbUpdateStatus));
+			nm.GetRequest(url, cbUpdateStatus);
 			
 			// The winner is decided by correct answers, then time left, then score; a full tie
 			// goes to the player.
